@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "SO", menuName = "Scriptable SO/SOColor")]
+public class ColorSetting : ScriptableObject
+{
+    public Color color;
+}

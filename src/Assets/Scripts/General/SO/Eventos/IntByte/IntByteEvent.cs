@@ -1,0 +1,3 @@
+using System;
+using UnityEngine.Events;
+[Serializable] public class IntByteEvent: UnityEvent<int, byte> {}

@@ -1,0 +1,3 @@
+using System;
+using UnityEngine.Events;
+[Serializable] public class IntIntEvent: UnityEvent<int, int> {}

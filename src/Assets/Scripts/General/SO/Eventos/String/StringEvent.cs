@@ -1,0 +1,4 @@
+using System;
+using UnityEngine.Events;
+
+[Serializable] public class StringEvent: UnityEvent<string> {}
