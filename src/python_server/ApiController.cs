@@ -358,22 +358,7 @@ public partial class ApiController : MonoBehaviour
 
         foreach (KeyValuePair<string, JSONNode> item in ordenNode["carro"]["items"].AsArray)
         {
-            JSONNode product = item.Value;
-            Item orderItem = new Item
-            {
-                Id = product["id"].AsInt,
-                IdTipoItem = product["idTipoItem"].AsInt,
-                Codigo = product["codigo"].AsInt,
-                CodigoInterno = product["codigoInterno"],
-                Descripcion = product["descripcion"],
-                Cantidad = product["cantidad"].AsInt,
-                PrecioUnitario = decimal.TryParse(product["precioUnitario"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var precioParsed) ? precioParsed : 0m,
-                DescuentoUnitario = decimal.TryParse(product["descuentoUnitario"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var descuentoPorUnidad) ? descuentoPorUnidad : 0m,
-                DescuentoTotal = decimal.TryParse(product["descuentoTotal"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var descuento) ? descuento : 0m,
-                ValorTotal = decimal.TryParse(product["valorTotal"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var valorTotal) ? valorTotal : 0m,
-                Estado = product["estado"].AsBool,
-                IdUbicacionStock = product["idUbicacionStock"].AsInt
-            };
+            Item orderItem = ConvertirJSONAItem(item.Value);
 
             orden.Carro.Items.Add(orderItem);
         }
