@@ -34,6 +34,14 @@ public abstract class ConEscena : IDisposable
         Host.RunLoop();
     }
 
+    // Las filas de una lista (la 0 es el encabezado).
+    public static List<T> Filas<T>(Transform contenido) where T : Component
+    {
+        var filas = new List<T>();
+        for (int i = 1; i < contenido.childCount; i++) filas.Add(contenido.GetChild(i).gameObject.GetComponent<T>());
+        return filas;
+    }
+
     public static int PuertoLibre()
     {
         var l = new TcpListener(IPAddress.Loopback, 0);
