@@ -300,8 +300,8 @@ public class StockHandler : MonoBehaviour
         FiltroCategorias.value = 0;             // "Todas"
         FiltroSubcategorias.value = 0;          // "Todas"
 
-        // Se restablece la lista de stock filtrable a toda la colección sin filtros.
-        stockActual = new List<Stock>(stockRegistrado);
+        // Se restablece la lista de stock filtrable a toda la colección sin filtros (de la sucursal actual).
+        stockActual = stockRegistrado.Where(s => s.IdSucursal == DataManager.Instance.sucursalActual.id).ToList();
         ListarStock();
     }
 
