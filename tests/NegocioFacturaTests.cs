@@ -72,6 +72,33 @@ public class NegocioFacturaTests : ConEscena
     }
 
     [Fact]
+    public void EnVariasPaginasSeAplicaYSeCargaTodaLaFactura()
+    {
+        Accion("NegocioFacturaHandler.elementosPorPagina = 2");
+        Accion("NegocioFacturaHandler.PopulateItemList");
+        Accion("NegocioFacturaHandler.flete_porcentaje_Input = 10");
+        Accion("NegocioFacturaHandler.ApplyFleteToAll");
+        Accion("NegocioFacturaHandler.margen_porcentaje_Input = 30");
+        Accion("NegocioFacturaHandler.ApplyMargenToAll");
+        Accion("NegocioFacturaHandler.CargarSugeridoComoPrecioFinalEnTodos");
+        Assert.Contains("paginaActualText: 1", escena.Mostrar(Negocio));
+
+        Accion("NegocioFacturaHandler.CargarPreciosDeFacturaDeCompra");
+        Assert.Equal("Se cargaron 3 precios de la factura.", UltimoModal);
+        Accion("NegocioFacturaHandler.botonPaginaSiguiente");
+        Assert.Equal(("FR-100", "10,00", "21.271"), (Fila(1).codigoInterno, Fila(1).fletePorcentaje_Input.text, Fila(1).precioFinal_Input.text));
+    }
+
+    [Fact]
+    public void OtraFacturaNoTraeLoEscritoEnLaAnterior()
+    {
+        Accion(Fila1 + "fletePorcentaje_Input = 10");
+        Datos.documentoConsultado.ListaItem.Items[0].PrecioUnitario = 4000;
+        Accion("NegocioFacturaHandler.PopulateItemList");
+        Assert.Equal(("4.000", ""), (Fila(1).PrecioUnitario_Input.text, Fila(1).fletePorcentaje_Input.text));
+    }
+
+    [Fact]
     public void NoCargaUnPrecioEnCeroNiBajoElCosto()
     {
         Accion("NegocioFacturaHandler.CargarPreciosDeFacturaDeCompra");

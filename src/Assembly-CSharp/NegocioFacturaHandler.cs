@@ -97,6 +97,8 @@ public class NegocioFacturaHandler : MonoBehaviour
         NumeroDocumento_Text.text = DataManager.Instance.documentoConsultado.NumeroDocumento.ToString();
         EmisorDocumento_Text.text = DataManager.Instance.documentoConsultado.NombreEmisor.ToString();
         CargaDePrecios = new List<NegocioFacturaCargaViewModel>();
+        cacheFilas.Clear();
+        FilasUI.Clear();
 
         if (itemsEnFactura.Count > 0)
         {
@@ -247,6 +249,30 @@ public class NegocioFacturaHandler : MonoBehaviour
         TotalPaginasText.text = paginacion.TotalPaginas.ToString();
     }
 
+    // Las filas de todas las páginas, empezando por la actual; al terminar se vuelve a ella
+    private IEnumerable<FilaNegocioFactura> TodasLasFilas()
+    {
+        if (paginacion == null) yield break;
+        int pagina = paginacion.PaginaActual;
+        try
+        {
+            for (int p = 0; p < paginacion.TotalPaginas; p++)
+            {
+                paginacion.IrAPagina((pagina - 1 + p) % paginacion.TotalPaginas + 1);
+                if (p > 0) ActualizarPagina();
+                foreach (FilaNegocioFactura fila in FilasUI) yield return fila;
+            }
+        }
+        finally
+        {
+            if (paginacion.PaginaActual != pagina)
+            {
+                paginacion.IrAPagina(pagina);
+                ActualizarPagina();
+            }
+        }
+    }
+
     // Actualiza campos generales
     public void ApplyFleteToAll()
     {
@@ -256,7 +282,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         if (float.TryParse(flete_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out fletePorcentajeValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.SetFletePorcentaje((decimal)fletePorcentajeValor);
             }
@@ -269,7 +295,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         if (float.TryParse(Flete_field.GetValue(), NumberStyles.Float, CultureInfo.CurrentCulture, out fletePesoValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.SetFleteValor((decimal)fletePesoValor);
             }
@@ -285,7 +311,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         if (float.TryParse(leyRep_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out margenValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.SetLeyRepPorcentaje((decimal)margenValor);
             }
@@ -298,7 +324,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         if (float.TryParse(LeyRep_field.GetValue(), NumberStyles.Float, CultureInfo.CurrentCulture, out leyRepPesoValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.SetLeyRepValor((decimal)leyRepPesoValor);
             }
@@ -312,7 +338,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         if (float.TryParse(credito_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out credirtoValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.SetCreditoPorcentaje((decimal)credirtoValor);
             }
@@ -324,7 +350,7 @@ public class NegocioFacturaHandler : MonoBehaviour
 
         if (float.TryParse(margen_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out margenValor))
         {
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.margen_Input.text = margenValor.ToString("N2", new CultureInfo("es-CL"));
                 fila.AutoCalcularValor();
@@ -334,7 +360,7 @@ public class NegocioFacturaHandler : MonoBehaviour
 
     public void CargarSugeridoComoPrecioFinalEnTodos()
     {
-        foreach (var fila in FilasUI)
+        foreach (var fila in TodasLasFilas())
         {
             fila.CargarSugeridoComoPrecioFinal();
         }
@@ -348,7 +374,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         if (float.TryParse(variacion_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out variacionValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
-            foreach (FilaNegocioFactura fila in FilasUI)
+            foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
                 fila.SetVariacionPorcentaje((decimal)variacionValor);
             }
@@ -374,7 +400,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         }
         else
         {
-            warning = warning.Substring(0, warning.Length - 1) + ".";
+            warning = warning.TrimEnd(' ', '.') + ".";
             Modal.Raise(warning);
             OffCargaScreen.Raise();
         }
@@ -385,7 +411,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         bool isValid = true;
         warning = "Revisar los siguientes valores : ";
         CargaDePrecios.Clear();
-        foreach (FilaNegocioFactura fila in FilasUI)
+        foreach (FilaNegocioFactura fila in TodasLasFilas())
         {
             NegocioFacturaCargaViewModel negocioCarga = new NegocioFacturaCargaViewModel();
             negocioCarga.IdProducto = fila.idProducto;
@@ -407,7 +433,7 @@ public class NegocioFacturaHandler : MonoBehaviour
             }
             if (fila.GetPrecioFinal() < fila.GetCostoTotal())
             {
-                warning += $" el precio final de{fila.codigoInterno} no puede ser menor a su costo total. ";
+                warning += $" el precio final de {fila.codigoInterno} no puede ser menor a su costo total. ";
                 isValid = false;
                 return isValid;
             }
