@@ -84,6 +84,7 @@ public class StockTests : ConEscena
     {
         Accion("StockHandler.searchCodigo = FR-10");
         Accion("StockHandler.AplicarFiltros");
+        Datos.ObtenerProductoPorId(7).Medida = "280,5mm";
         var antes = Directory.GetFiles(Application.persistentDataPath, "StockFiltrado_*.csv");
         Accion("StockHandler.GenerarExcelStockFiltrado");
 
@@ -92,8 +93,8 @@ public class StockTests : ConEscena
         File.Delete(archivo);
         Assert.Equal(new[] { "Plaza:,Santiago", "Sucursal:,Centro", "" }, lineas.Take(3));
         Assert.StartsWith("Cod. Interno,Codigo Proveedor", lineas[3]);
-        Assert.Equal("'FR-100,PRV-300,REF-7001,\"Pastillas de freno delanteras\",05/12/2026 09:10,\"Vitrina\",Mann,No ingresada,\"OEM-41060\",\"NP-3001;NP-3002\",16", lineas[4]);
-        Assert.Equal("'FR-101,PRV-301,REF-7002,\"Disco de freno ventilado\",05/12/2026 09:10,\"Bodega A\",Mann,280mm,,,18", lineas[5]);
+        Assert.Equal("\"'FR-100\",\"PRV-300\",\"REF-7001\",\"Pastillas de freno delanteras\",05/12/2026 09:10,\"Vitrina\",\"Mann\",\"No ingresada\",\"OEM-41060\",\"NP-3001;NP-3002\",16", lineas[4]);
+        Assert.Equal("\"'FR-101\",\"PRV-301\",\"REF-7002\",\"Disco de freno ventilado\",05/12/2026 09:10,\"Bodega A\",\"Mann\",\"280,5mm\",,,18", lineas[5]);
         Assert.Equal(8, lineas.Length);
     }
 

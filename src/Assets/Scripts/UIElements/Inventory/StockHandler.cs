@@ -90,10 +90,14 @@ public class StockHandler : MonoBehaviour
 
         if (stockActual.Count == 0)
         {
+            InicializarPaginacion(0);
+            ActualizarTextoPaginacion();
+            botonPaginaAnterior.interactable = botonPaginaSiguiente.interactable = false;
             RespuestaConsulta("0 Stock encontrados.");
             return;
         }
 
+        OutConsultaText.text = "";
         InicializarPaginacion(stockActual.Count);
         ActualizarPagina();      
     }
@@ -209,17 +213,17 @@ public class StockHandler : MonoBehaviour
                 continue;
             }
 
-            string codigoInterno = "'" + producto.CodigoInterno; // Prefijo para que Excel no lo interprete como número
-            string codProveedor = producto.CodigoProveedor ?? "";
-            string codReferencia = producto.CodigoReferencia ?? "";
+            string codigoInterno = CsvSafe("'" + producto.CodigoInterno); // Prefijo para que Excel no lo interprete como número
+            string codProveedor = CsvSafe(producto.CodigoProveedor);
+            string codReferencia = CsvSafe(producto.CodigoReferencia);
             string descripcion = CsvSafe(producto.DescripcionProducto);
             string fecha = stock.FechaModificacion.ToString("dd/MM/yyyy HH:mm");
             string ubicacion = CsvSafe(DataManager.Instance.ObtenerNombreUbicacionPorId(stock.IdUbicacionStock));
             string cantidad = stock.Cantidad.ToString();
 
             // Datos nuevos
-            string marca = producto.IdMarca.HasValue ? DataManager.Instance.GetMarca(producto.IdMarca.Value) : "No ingresada";
-            string medida = !string.IsNullOrWhiteSpace(producto.Medida) ? producto.Medida : "No ingresada";
+            string marca = CsvSafe(producto.IdMarca.HasValue ? DataManager.Instance.GetMarca(producto.IdMarca.Value) : "No ingresada");
+            string medida = CsvSafe(!string.IsNullOrWhiteSpace(producto.Medida) ? producto.Medida : "No ingresada");
 
             string oems = (producto.Oems != null && producto.Oems.Count > 0)
                 ? CsvSafe(string.Join(";", producto.Oems.Distinct()))
