@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -59,6 +60,10 @@ public class ServiciosOperadorTests : ConEscena
         Accion("ServiciosOperadorHandler.botonFiltrarFechas");
         Assert.Empty(Nombres());
         Assert.Contains("OutText: 0 Servicos proporcioando por el Colaborador entre las fechas seleccionadas.", escena.Mostrar(Servicios));
+
+        Accion("ServiciosOperadorHandler.datePickerInicio.Fecha_Input = ayer");
+        Accion("ServiciosOperadorHandler.botonFiltrarFechas");
+        Assert.Equal("01-01-2020", Servicios.datePickerInicio.Fecha_Input.text);
     }
 
     [Fact]
@@ -77,7 +82,11 @@ public class ServiciosOperadorTests : ConEscena
         Assert.Equal("No hay servicios filtrados para exportar.", UltimoModal);
 
         Accion("ServiciosOperadorHandler.SolicitarServiciosPorOperador 7");
-        Accion("ServiciosOperadorHandler.botonExportarCSV");
+        Datos.ObtenerServicioPorId(2).BonificacionPorcentaje = 2.5;
+        var cultura = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("es-CL");
+        try { Accion("ServiciosOperadorHandler.botonExportarCSV"); }
+        finally { CultureInfo.CurrentCulture = cultura; }
 
         string nombre = $"Servicios_Juan_Pérez_{new DateTime(hoy.Year, hoy.Month, 1):yyyyMMdd}_{hoy:yyyyMMdd}.csv";
         Assert.Equal("Archivo generado: " + nombre, UltimoModal);
@@ -85,7 +94,7 @@ public class ServiciosOperadorTests : ConEscena
         string[] lineas = File.ReadAllLines(archivo);
         File.Delete(archivo);
         Assert.Equal("Colaborador:,Juan Pérez", lineas[0]);
-        Assert.Equal("Cambio de pastillas,40000,60,3000,5,5000", lineas[4]);
-        Assert.Equal("TOTALES,90000,120,,,11500", lineas.Last());
+        Assert.Equal("\"Cambio de pastillas\",40000,60,3000,2.5,5000", lineas[4]);
+        Assert.Equal("TOTALES,65000,90,,,8250", lineas.Last());
     }
 }

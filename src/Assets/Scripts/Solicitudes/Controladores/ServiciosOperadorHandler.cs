@@ -198,13 +198,13 @@ public class ServiciosOperadorHandler : MonoBehaviour
 
     public void SiguientePagina()
     {
-        paginacion.SiguientePagina();
+        paginacion?.SiguientePagina();
         ActualizarPagina();
     }
 
     public void PaginaAnterior()
     {
-        paginacion.PaginaAnterior();
+        paginacion?.PaginaAnterior();
         ActualizarPagina();
     }
 
@@ -267,7 +267,7 @@ public class ServiciosOperadorHandler : MonoBehaviour
         int totalMinutos = 0;
         decimal totalBonos = 0;
 
-        foreach (var servicio in serviciosFiltrado)
+        foreach (var servicio in serviciosFiltrado.Where(s => s.IdEstadoServicio == (int)EstadoOT.Realizado))
         {
             var servicioInfo = DataManager.Instance.ObtenerServicioPorId(servicio.IdServicio);
 
@@ -278,7 +278,7 @@ public class ServiciosOperadorHandler : MonoBehaviour
             double bonoPorcentaje = servicioInfo?.BonificacionPorcentaje ?? 0f;
             decimal bonoTotal = servicioInfo?.BonificacionTotal ?? 0m;
 
-            csv.AppendLine($"{nombre},{valor},{minutos},{bonoDolares},{bonoPorcentaje},{bonoTotal}");
+            csv.AppendLine(FormattableString.Invariant($"\"{nombre?.Replace("\"", "\"\"")}\",{valor},{minutos},{bonoDolares},{bonoPorcentaje},{bonoTotal}"));
 
             totalValores += valor;
             totalMinutos += minutos;
@@ -286,7 +286,7 @@ public class ServiciosOperadorHandler : MonoBehaviour
         }
 
         csv.AppendLine();
-        csv.AppendLine($"TOTALES,{totalValores},{totalMinutos},,,{totalBonos}");
+        csv.AppendLine(FormattableString.Invariant($"TOTALES,{totalValores},{totalMinutos},,,{totalBonos}"));
 
         string nombreArchivo = $"Servicios_{nombreColaborador.Replace(" ", "_")}_{fechaInicio:yyyyMMdd}_{fechaFin:yyyyMMdd}.csv";
         string rutaDestino = Path.Combine(Application.persistentDataPath, nombreArchivo);
