@@ -13,6 +13,7 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> oyentes = new List<Delegate>();
+        public void RemoveAllListeners() => oyentes.Clear();
         protected void Invocar(params object[] args)
         {
             foreach (Delegate d in oyentes.ToArray()) d.DynamicInvoke(args);

@@ -70,7 +70,7 @@ public class PagoTests : ConEscena
     {
         Accion("PagoHandler.FormularioDePago");
         Accion("PagoHandler.CantidadDolares = 10");
-        Accion("PagoHandler.ValorDolar = 950.5");
+        Accion("PagoHandler.ValorDolar = 950,5");
         Assert.Contains("ConversionDolarAPesos: 9.505", Pantalla);
         Assert.Contains("saldoPendienteText: 49.995", Pantalla);
 

@@ -72,6 +72,12 @@ public class PagoHandler : MonoBehaviour
         });
     }
 
+    void OnDisable()
+    {
+        CantidadDolares.onValueChanged.RemoveAllListeners();
+        ValorDolar.onValueChanged.RemoveAllListeners();
+    }
+
     public void ResetValues()
     {
         Importes.Clear();
@@ -102,7 +108,7 @@ public class PagoHandler : MonoBehaviour
             return;
         }
 
-        if (!decimal.TryParse(ValorDolar.text, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal valorDolar) || valorDolar <= 0)
+        if (!decimal.TryParse(ValorDolar.text, NumberStyles.Any, new CultureInfo("es-CL"), out decimal valorDolar) || valorDolar <= 0)
         {
             ConversionDolarAPesos.text = "Valor inválido";
             return;
