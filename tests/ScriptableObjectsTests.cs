@@ -90,6 +90,7 @@ public class ScriptableObjectsTests
         Assert.Equal((100f, true), (stat.currentAmount, stat.maxReached));
 
         stat.ReduceAmount(25);
+        stat.ReduceAmount(3);
         Assert.Equal(80f, stat.currentAmount);
         Assert.False(stat.ceroReached);
 

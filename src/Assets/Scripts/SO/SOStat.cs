@@ -35,7 +35,7 @@ public class SOStat : ScriptableObject
     }
     public void ReduceAmount(float amount)
     {
-        amount -= defenseAmount;
+        amount = Mathf.Max(0, amount - defenseAmount);
         currentAmount -= amount;
         if (currentAmount <= 0)
         {
@@ -48,6 +48,7 @@ public class SOStat : ScriptableObject
         currentAmount -= amount;
         if (currentAmount <= 0)
         {
+            currentAmount = 0;
             Exausted();
         }
     }
