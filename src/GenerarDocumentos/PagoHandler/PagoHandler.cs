@@ -217,8 +217,6 @@ public class PagoHandler : MonoBehaviour
         // Actualizar el total abonado después de sumar
         TotalAbonado = sumaTotalAbonado;
 
-        TotalAbonado = sumaTotalAbonado;
-
     }
 
     // Método para actualizar los valores de los campos de texto en el formato correcto
@@ -424,6 +422,6 @@ public class PagoHandler : MonoBehaviour
     private string FormatToThousands(decimal value)
     {
         // Usar cultura "es-CL" para formato de miles con punto separador
-        return value.ToString("N0", new System.Globalization.CultureInfo("es-CL"));
+        return value.ToString("N0", new CultureInfo("es-CL"));
     }
 }
