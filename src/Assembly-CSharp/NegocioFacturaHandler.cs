@@ -106,7 +106,7 @@ public class NegocioFacturaHandler : MonoBehaviour
         }
         else
         {
-            Debug.LogError($@"factura con items vacia");
+            Debug.LogError("factura con items vacia");
         }
 
 
@@ -305,15 +305,15 @@ public class NegocioFacturaHandler : MonoBehaviour
     public void ApplyLeyRepToAll()
     {
         //Porcentaje
-        float margenValor = 0f;
+        float leyRepPorcentajeValor = 0f;
 
         // Validar que el campo 'valor' contenga texto
-        if (float.TryParse(leyRep_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out margenValor))
+        if (float.TryParse(leyRep_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out leyRepPorcentajeValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
             foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
-                fila.SetLeyRepPorcentaje((decimal)margenValor);
+                fila.SetLeyRepPorcentaje((decimal)leyRepPorcentajeValor);
             }
         }
 
@@ -332,15 +332,15 @@ public class NegocioFacturaHandler : MonoBehaviour
     }
     public void ApplyCreditoToAll()
     {
-        float credirtoValor = 0f;
+        float creditoValor = 0f;
 
         // Validar que el campo 'valor' contenga texto
-        if (float.TryParse(credito_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out credirtoValor))
+        if (float.TryParse(credito_porcentaje_Input.text, NumberStyles.Float, CultureInfo.CurrentCulture, out creditoValor))
         {
             // Iterar sobre todos los FilaNegocioFactura y asignar el valor
             foreach (FilaNegocioFactura fila in TodasLasFilas())
             {
-                fila.SetCreditoPorcentaje((decimal)credirtoValor);
+                fila.SetCreditoPorcentaje((decimal)creditoValor);
             }
         }
     }
