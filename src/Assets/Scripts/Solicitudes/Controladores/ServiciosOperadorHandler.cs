@@ -169,12 +169,12 @@ public class ServiciosOperadorHandler : MonoBehaviour
              i < Mathf.Min(paginacion.ObtenerIndiceFinal(), serviciosFiltrado.Count);
              i++)
         {
-            ServicioRealizado Os = serviciosFiltrado[i];
+            ServicioRealizado servicio = serviciosFiltrado[i];
 
-            FilaServicoOperador newfilaSO = Instantiate(filaServicoOperador, ServiciosContent);
+            FilaServicoOperador nuevaFila = Instantiate(filaServicoOperador, ServiciosContent);
             int pos = i + 1;
-            PopulateDatosServicio(pos, newfilaSO, Os);
-            newfilaSO.Background.color = (i % 2 == 0) ? evenColor : oddColor;
+            PopulateDatosServicio(pos, nuevaFila, servicio);
+            nuevaFila.Background.color = (i % 2 == 0) ? evenColor : oddColor;
         }
 
         ActualizarTextoPaginacion();
@@ -236,10 +236,10 @@ public class ServiciosOperadorHandler : MonoBehaviour
     {
         switch (idEstadoServicio)
         {
-            case 1: return "Sin Iniciar";
-            case 2: return "En Progreso";
-            case 3: return "En Pausa";
-            case 4: return "Reliazado";
+            case (int)EstadoOT.SinIniciar: return "Sin Iniciar";
+            case (int)EstadoOT.EnProgreso: return "En Progreso";
+            case (int)EstadoOT.EnPausa: return "En Pausa";
+            case (int)EstadoOT.Realizado: return "Reliazado";
             default: return "-";
         }
     }
@@ -274,11 +274,11 @@ public class ServiciosOperadorHandler : MonoBehaviour
             string nombre = servicio.NombreServicio;
             decimal valor = servicio.ValorServicio;
             int minutos = servicioInfo?.Minutos ?? 0;
-            decimal bonoDolares = servicioInfo?.BonificacionValor ?? 0m;
+            decimal bonoValor = servicioInfo?.BonificacionValor ?? 0m;
             double bonoPorcentaje = servicioInfo?.BonificacionPorcentaje ?? 0f;
             decimal bonoTotal = servicioInfo?.BonificacionTotal ?? 0m;
 
-            csv.AppendLine(FormattableString.Invariant($"\"{nombre?.Replace("\"", "\"\"")}\",{valor},{minutos},{bonoDolares},{bonoPorcentaje},{bonoTotal}"));
+            csv.AppendLine(FormattableString.Invariant($"\"{nombre?.Replace("\"", "\"\"")}\",{valor},{minutos},{bonoValor},{bonoPorcentaje},{bonoTotal}"));
 
             totalValores += valor;
             totalMinutos += minutos;
