@@ -291,7 +291,7 @@ public partial class ApiController : MonoBehaviour
         var orden = new OrdenDeTrabajo
         {
             VersionOrdenTrabajo = ordenNode["versionOrdenTrabajo"] != null && !ordenNode["versionOrdenTrabajo"].IsNull
-                                   ? Convert.FromBase64String((string)ordenNode["versionOrdenTrabajo"])
+                                   ? Convert.FromBase64String(ordenNode["versionOrdenTrabajo"])
                                    : null,
 
             Id = ordenNode["id"].AsInt,
@@ -350,7 +350,7 @@ public partial class ApiController : MonoBehaviour
                 IdSucursal = ordenNode["carro"]["idSucursal"].AsInt,
                 Estado = ordenNode["carro"]["estado"].AsBool,
                 Version = ordenNode["carro"]["version"] != null && !ordenNode["carro"]["version"].IsNull
-                          ? Convert.FromBase64String((string)ordenNode["carro"]["version"])
+                          ? Convert.FromBase64String(ordenNode["carro"]["version"])
                           : null,
                 Items = new List<Item>()
             }

@@ -173,7 +173,7 @@ public class StockHandler : MonoBehaviour
         f.Plaza.text = DataManager.Instance.ObtenerNombrePlazaPorIdSucursal(s.IdSucursal);
         f.Sucursal.text = DataManager.Instance.ObtenerNombreSucursalPorId(s.IdSucursal);
         f.NombreUbicacion.text = DataManager.Instance.ObtenerNombreUbicacionPorId(s.IdUbicacionStock);
-        f.DescripcionProducto.text = DataManager.Instance.ObtenerDescripcionFacturaProductoPorId(s.IdProducto).ToString();
+        f.DescripcionProducto.text = DataManager.Instance.ObtenerDescripcionFacturaProductoPorId(s.IdProducto);
         f.CodIntProducto.text = DataManager.Instance.ObtenerCodigoInternoProductoPorId(s.IdProducto);
         f.Cantidad.text = s.Cantidad.ToString();
         f.CantidadCritica.text = s.StockCritico.ToString();
