@@ -8,11 +8,11 @@ public class Paginacion
     public int TotalProductos { get; private set; }
     public int TotalPaginas => Mathf.CeilToInt((float)TotalProductos / ProductosPorPagina);
 
-    public Paginacion(int totalProductos, int productosPorPagina,int paginactual = 1)
+    public Paginacion(int totalProductos, int productosPorPagina,int paginaActual = 1)
     {
         TotalProductos = totalProductos;
         ProductosPorPagina = productosPorPagina;
-        PaginaActual = Mathf.Clamp(paginactual, 1, Mathf.Max(1, TotalPaginas));
+        PaginaActual = Mathf.Clamp(paginaActual, 1, Mathf.Max(1, TotalPaginas));
     }
 
    
